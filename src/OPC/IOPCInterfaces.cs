@@ -1,7 +1,7 @@
 /*
- * Callback contracts between groups, items and their owners: IOPCItemUpdate receives a new-data
- * notice by handle, and IOPCData receives the item update arguments that OPCItem.NewData passes to
- * its owning component.
+ * Callback contracts between groups, items and their owners: IOPCGroupContainer receives a new
+ * group and IOPCWriteback a new-data notice. IOPCItemUpdate and IOPCData stand in IOPCItem.cs and
+ * IOPCData.cs.
  */
 namespace Solvonex.OPC
 {
@@ -11,18 +11,8 @@ namespace Solvonex.OPC
 		void NewGroup(OPCGroup Group);
 	}
 // ***********************************************************************
-	public interface IOPCItemUpdate
-	{
-		void NewData(int handle);
-	}
-// ***********************************************************************
 	public interface IOPCWriteback
 	{
 		void NewData();
-	}
-// ***********************************************************************
-	public interface IOPCData
-	{
-		void DoAfterItemUpdate(Solvonex.Classes.OPCItemEventArgs e);
 	}
 }

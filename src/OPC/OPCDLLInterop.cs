@@ -270,7 +270,7 @@ namespace Solvonex.OPC
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalSendData")]
-        private static extern void SignalSendData_1(int signalHandle, ref object data);
+        private static extern void SignalSendData_1(int signalHandle, [MarshalAs(UnmanagedType.Struct)] ref object data);
         /// <summary>
         /// The object goes out by reference to the wrapper's own parameter, not to the caller's
         /// variable. If the native side replaces it, the caller never sees the change.
@@ -294,7 +294,7 @@ namespace Solvonex.OPC
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalGetData")]
-        private static extern void SignalGetData_1(int signalHandle, out object data);
+        private static extern void SignalGetData_1(int signalHandle, [MarshalAs(UnmanagedType.Struct)] out object data);
         /// <summary>
         /// The value comes back as a boxed object whose runtime type depends on what the native
         /// side marshals, so callers must cast or convert it.

@@ -113,7 +113,8 @@ namespace Solvonex.OPC
 
 		protected override void Dispose(bool disposing)
 		{
-			ShutDownAll();
+			// A constructor stopped by the licence check leaves no groups to shut down.
+			if (m_Groups != null) ShutDownAll();
 
 			base.Dispose(disposing);
 		}

@@ -255,6 +255,7 @@ namespace Solvonex.OPC
         public int Quality { get { return m_Quality; } }
 
         // Sending Data
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public object Data
         {
             get { return m_Data; }

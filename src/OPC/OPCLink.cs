@@ -52,6 +52,11 @@ namespace Solvonex.OPC
         /// flags it while writing.
         /// </summary>
         private IControlBase m_ControlBase;
+        /// <summary>
+        /// Set while NewData writes a server value, so the control's change event does not send
+        /// that value back to the server.
+        /// </summary>
+        private bool m_OPCUpdateActive;
 
         #endregion
 
@@ -666,6 +671,7 @@ namespace Solvonex.OPC
 
             // Set the Control Base (If We Have One)
             if (m_ControlBase != null) m_ControlBase.OPCUpdateActive = true;
+            m_OPCUpdateActive = true;
 
             // Update the value.
             try
@@ -677,6 +683,7 @@ namespace Solvonex.OPC
             catch {}
 
             // Unset the Control Base (If We Have One)
+            m_OPCUpdateActive = false;
             if (m_ControlBase != null) m_ControlBase.OPCUpdateActive = false;
         }
         #endregion
@@ -719,23 +726,23 @@ namespace Solvonex.OPC
         {
             // Reads the current state from the linked control rather than from sender, and sends
             // it as a bool.
-            Item.Data = (Control as CheckBox).Checked;
+            if (!m_OPCUpdateActive) Item.Data = (Control as CheckBox).Checked;
         }
 
         private void TextBox_TextChanged(object sender, EventArgs e)
         {
-            Item.Data = (Control as TextBox).Text;
+            if (!m_OPCUpdateActive) Item.Data = (Control as TextBox).Text;
         }
 
         private void ComboBox_TextChanged(object sender, EventArgs e)
         {
-            Item.Data = (Control as ComboBox).Text;
+            if (!m_OPCUpdateActive) Item.Data = (Control as ComboBox).Text;
         }
 
         private void ComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Sends the index as an int, which is -1 when nothing is selected.
-            Item.Data = (Control as ComboBox).SelectedIndex;
+            if (!m_OPCUpdateActive) Item.Data = (Control as ComboBox).SelectedIndex;
         }
 
         #endregion
