@@ -226,9 +226,10 @@ static void ReleaseSignal(int32_t handle)
 	signals[handle].callback = NULL;
 }
 
+/* Answers s, or the given value where s is null; mono frees what the pointer holds afterwards. */
 static void ReturnString(wchar16 **value, const wchar16 *s)
 {
-	*value = Copy16(s);
+	*value = Copy16(s ? s : *value);
 }
 
 /*
@@ -526,7 +527,7 @@ EXPORT void EditorSessionStop(int32_t sessionHandle)
 EXPORT void EditorGetComputerName(int32_t sessionHandle, void *parentHandle, wchar16 **value)
 {
 	ClearError();
-	if (GetSession(sessionHandle)) ReturnString(value, HostName());
+	ReturnString(value, GetSession(sessionHandle) ? HostName() : NULL);
 	(void)parentHandle;
 }
 
@@ -534,10 +535,9 @@ EXPORT void EditorGetOPCServerName(int32_t sessionHandle, void *parentHandle, co
 {
 	ClearError();
 	wchar16 server[64];
-	if (!GetSession(sessionHandle)) return;
-	if (!KnownComputer(computerName)) { SetError("Unknown computer: ", computerName); return; }
 	FromAscii(server, 64, STANDIN_SERVER);
-	ReturnString(value, server);
+	if (GetSession(sessionHandle) && !KnownComputer(computerName)) SetError("Unknown computer: ", computerName);
+	ReturnString(value, lastError[0] ? NULL : server);
 	(void)parentHandle;
 }
 
@@ -545,8 +545,8 @@ EXPORT void EditorGetOPCServerName(int32_t sessionHandle, void *parentHandle, co
 EXPORT void EditorGetOPCItemName(int32_t sessionHandle, void *parentHandle, const wchar16 *computerName, const wchar16 *opcServerName, wchar16 **value)
 {
 	ClearError();
-	if (!GetSession(sessionHandle) || !CheckServer(computerName, opcServerName)) return;
-	if (nextItem > 0) ReturnString(value, items[0].name);
+	int known = GetSession(sessionHandle) && CheckServer(computerName, opcServerName);
+	ReturnString(value, (known && nextItem > 0) ? items[0].name : NULL);
 	(void)parentHandle;
 }
 
