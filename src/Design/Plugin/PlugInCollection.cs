@@ -26,16 +26,19 @@ namespace Solvonex.Design.Plugin
 		protected PlugInCollection()
 		{
 			m_ListBox = new ListBox();
+			m_ListBox.Name = "ElementListBox";
 			m_ListBox.Location = new Point(8, 32);
 			m_ListBox.Size = new Size(200, 95);
 			m_ListBox.SelectedIndexChanged += new EventHandler(ListBox_SelectedIndexChanged);
 
 			m_AddButton = new Button();
+			m_AddButton.Name = "AddButton";
 			m_AddButton.Location = new Point(216, 32);
 			m_AddButton.Text = "Add";
 			m_AddButton.Click += new EventHandler(AddButton_Click);
 
 			m_RemoveButton = new Button();
+			m_RemoveButton.Name = "RemoveButton";
 			m_RemoveButton.Location = new Point(216, 64);
 			m_RemoveButton.Text = "Remove";
 			m_RemoveButton.Click += new EventHandler(RemoveButton_Click);
