@@ -262,5 +262,38 @@ namespace Solvonex.OPC.Tests
 			Assert.Equal("textBox1.Font.Size", first.Items[0].Links[0].ToString());
 			Assert.Equal(0, rebuilt.Groups[1].Items.Count);
 		}
+	
+		/// <summary>The property grid's context of a property being edited.</summary>
+		class GridContext : ITypeDescriptorContext
+		{
+			public object Instance { get; set; }
+			public IContainer Container { get { return null; } }
+			public PropertyDescriptor PropertyDescriptor { get { return null; } }
+			public void OnComponentChanged() { }
+			public bool OnComponentChanging() { return true; }
+			public object GetService(Type serviceType) { return null; }
+		}
+
+		[Fact]
+		public void PropertyGridEditorOpensTheCollectionsPlugInForTheOwningOPCData()
+		{
+			OPCData data = CreateOPCData();
+			OPCGroup group = AddGroup(data, Server);
+			AddItem(group, "D2.Grid");
+			PropertyDescriptor items = TypeDescriptor.GetProperties(group)["Items"];
+			System.Drawing.Design.UITypeEditor editor = (System.Drawing.Design.UITypeEditor)items.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+			Assert.IsType<PlugInEditor>(editor);
+			string shown = null;
+
+			WhenShown<PlugInEditorForm>(form =>
+			{
+				Assert.Same(data, form.OriginalInstance);
+				shown = form.Text + ": " + Find<ListBox>(form, "ElementListBox", 0).Items[0];
+				form.DialogResult = DialogResult.OK;
+			});
+			editor.EditValue(new GridContext { Instance = group }, null, group.Items);
+
+			Assert.Equal("OPC Item Collection: D2.Grid", shown);
+		}
 	}
 }
