@@ -70,6 +70,16 @@ namespace Solvonex.OPC.Tests
 			{
 				Assert.IsType<OPCDataDesigner>(host.GetDesigner(data));
 				Assert.Same(host.RootComponent, data.Form);
+
+				int changes = 0;
+				((IComponentChangeService)host.GetService(typeof(IComponentChangeService))).ComponentChanged += delegate(object sender, ComponentChangedEventArgs e)
+				{
+					if (e.Component == data) changes++;
+				};
+				OPCGroup group = AddGroup(data, "");
+				group.UpdateRate = 250;
+				AddItem(group, "D1.Item").DataType = VarEnum.VT_I4;
+				Assert.Equal(2, changes);
 			}
 		}
 
