@@ -232,6 +232,12 @@ static void ReturnString(wchar16 **value, const wchar16 *s)
 	*value = Copy16(s ? s : *value);
 }
 
+/* Whether signal s of group g is active and unsuspended on the item (and the one asked for). */
+static int Receives(int s, int g, int item, int32_t only)
+{
+	return signals[s].used && signals[s].group == g && signals[s].item == item && !signals[s].suspended && (only <= 0 || s == only);
+}
+
 /*
  * Tells each unsuspended group that holds an active, unsuspended signal on the item: the group's
  * BeforeUpdate, each such signal's NewData, then the group's AfterUpdate. With only > 0, just that
@@ -242,8 +248,7 @@ static void Deliver(int item, int32_t only)
 	for (int g = 1; g < nextGroup; g++)
 	{
 		int any = 0;
-		for (int s = 1; s < nextSignal && !any; s++)
-			any = signals[s].used && signals[s].group == g && signals[s].item == item && !signals[s].suspended && (only <= 0 || s == only);
+		for (int s = 1; s < nextSignal && !any; s++) any = Receives(s, g, item, only);
 		if (!any || !groups[g].used || groups[g].suspended) continue;
 
 		ComObject *group = groups[g].callback;
@@ -251,7 +256,7 @@ static void Deliver(int item, int32_t only)
 		group->vtbl->Method1(group, g);
 		for (int s = 1; s < nextSignal; s++)
 		{
-			if (!(signals[s].used && signals[s].group == g && signals[s].item == item && !signals[s].suspended && (only <= 0 || s == only))) continue;
+			if (!Receives(s, g, item, only)) continue;
 			ComObject *signal = signals[s].callback;
 			signal->vtbl->AddRef(signal);
 			signal->vtbl->Method1(signal, s);
