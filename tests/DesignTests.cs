@@ -6,6 +6,7 @@
 using System;
 using System.Collections;
 using System.Linq;
+using System.Reflection;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
@@ -181,6 +182,11 @@ namespace Solvonex.OPC.Tests
 			return nodes.Cast<TreeNode>().Single(node => node.Text == text);
 		}
 
+		static void PressEnter(TreeView tree)
+		{
+			typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { new KeyPressEventArgs('\r') });
+		}
+
 		[Fact]
 		public void PropertyTreeOffersPathsAndOnlyChoosableNodesEnableOk()
 		{
@@ -216,6 +222,12 @@ namespace Solvonex.OPC.Tests
 				tree.SelectedNode = first;
 				Assert.False(ok.Enabled);
 				Assert.Equal(shown, picker.PropertyNameTextBox.Text);
+				PressEnter(tree);
+				Assert.Equal(DialogResult.None, picker.DialogResult);
+				tree.SelectedNode = Node(tree.Nodes, "View");
+				PressEnter(tree);
+				Assert.Equal(DialogResult.OK, picker.DialogResult);
+				Assert.Equal("View", picker.PropertyNameTextBox.Text);
 
 				picker.Setup(form, "noSuchControl");
 				Assert.Equal(0, tree.Nodes.Count);

@@ -97,10 +97,13 @@ namespace Solvonex.OPC.Tests
 			Form form;
 			OPCData data = CreateOnForm(textBox, out form);
 			OPCItem item = AddItem(AddGroup(data, Server), "Rules.Paths");
-			foreach (string path in new[] { "Lines().Length", "Lines(0)Length", "Text.", ".Text", "NoSuchProperty" })
+			foreach (string path in new[] { "Lines().Length", "Lines(0)Length", "Text.", ".Text", "NoSuchProperty", "NoSuch.Text", "NoSuch(0).Text" })
 				AddLink(item, "textBox1", path);
 
 			form.Show();
+			// Form.Load swallows what Connect throws; activating again lets it surface.
+			item.Deactivate();
+			item.Activate();
 			item.Data = "server";
 			Assert.Equal("unchanged", textBox.Text);
 			form.Close();

@@ -127,6 +127,13 @@ namespace Solvonex.OPC.Tests
 			Assert.False(item.Connected);
 			Assert.False(group.Connected);
 			Assert.Equal(groups - 1, OPCDLLInterop.GroupCount);
+
+			group.Activate();
+			item.Activate();
+			group.Dispose();
+			Assert.False(item.Connected);
+			Assert.False(group.Connected);
+			Assert.Equal(groups - 1, OPCDLLInterop.GroupCount);
 			data.Dispose();
 		}
 
@@ -272,11 +279,15 @@ namespace Solvonex.OPC.Tests
 			OPCData data = CreateOnForm(panel, out form);
 			OPCItem item = AddItem(AddGroup(data, Server), "R5.Nested");
 			OPCLink link = AddLink(item, "INNERBOX", "text");
+			AddLink(item, "innerBox", "PARENT.text");
+			AddLink(item, "innerBox", "parent.CONTROLS(0).AccessibleName");
 
 			Assert.Same(inner, link.Control);
 			form.Show();
 			item.Data = "deep";
 			Assert.Equal("deep", inner.Text);
+			Assert.Equal("deep", panel.Text);
+			Assert.Equal("deep", inner.AccessibleName);
 			form.Close();
 			data.Dispose();
 		}
@@ -331,6 +342,14 @@ namespace Solvonex.OPC.Tests
 			checkBox.Checked = false;
 			Assert.Equal(false, item.Data);
 			Assert.Equal(2, writes);
+
+			item.Deactivate();
+			item.Activate();
+			checkBox.Checked = true;
+			Assert.Equal(3, writes);
+			item.Links[0].PropertyName = "Enabled";
+			checkBox.Checked = false;
+			Assert.Equal(3, writes);
 			data.Dispose();
 		}
 

@@ -351,6 +351,10 @@ namespace Solvonex.OPC
         }
 
         public static int SessionHandle = -1;
+        /// <summary>
+        /// How many loaded editor panels use SessionHandle; the last one to go stops the session.
+        /// </summary>
+        public static int SessionUsers;
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="EditorSessionStop")]
         private static extern void EditorSessionStop_1(int sessionHandle);
         public static void EditorSessionStop(int sessionHandle)

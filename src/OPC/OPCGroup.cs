@@ -40,17 +40,17 @@ namespace Solvonex.OPC
         }
 
         /// <summary>
-        /// Empties and drops the item collection, then releases the native group through
-        /// Deactivate.
+        /// Releases the native group and its connected items through Deactivate, then empties and
+        /// drops the item collection.
         /// </summary>
         public void Dispose()
         {
+            Deactivate();
             if (m_Items != null)
             {
                 m_Items.Clear();
                 m_Items = null;
             }
-            Deactivate();
         }
 
         /// <summary>
@@ -90,7 +90,8 @@ namespace Solvonex.OPC
         /// Refuses a connected group or one whose OPCServerName is empty; with allowExceptions
         /// false these refusals are silent. For example, a new group still at its default empty
         /// server name does nothing here but throws through the parameterless overload. A -1 handle
-        /// from GroupAdd throws only when allowExceptions is true.
+        /// from GroupAdd leaves the group not connected and throws only when allowExceptions is
+        /// true.
         /// </summary>
         public void Activate(bool allowExceptions)
         {
@@ -111,9 +112,13 @@ namespace Solvonex.OPC
             else
             {
                 m_Handle = OPCDLLInterop.GroupAdd(Name, ComputerName, OPCServerName, UpdateRate, this);
-                if ((m_Handle == -1) && allowExceptions)
+                if (m_Handle == -1)
                 {
-                    throw new Exception("Failed to activate group (" + Name + ").");
+                    m_Handle = 0;
+                    if (allowExceptions)
+                    {
+                        throw new Exception("Failed to activate group (" + Name + ").");
+                    }
                 }
             }
         }

@@ -312,6 +312,9 @@ namespace Solvonex.OPC
             // Ensure Item was successfully activated.
             if (m_Handle == -1)
             {
+                // A failed add leaves the item not connected.
+                m_Handle = 0;
+
                 // Throw an exception if required.
                 if (allowExceptions) throw new Exception("Failed to activate item (" + Name + ").");
                 else return;

@@ -57,6 +57,13 @@ namespace Solvonex.OPC
         /// that value back to the server.
         /// </summary>
         private bool m_OPCUpdateActive;
+        /// <summary>
+        /// The change event that Connect hooked, its owner and the handler, so Disconnect can
+        /// unhook it.
+        /// </summary>
+        private EventInfo m_HookedEvent;
+        private object m_HookedObject;
+        private Delegate m_HookedHandler;
 
         #endregion
 
@@ -302,8 +309,9 @@ namespace Solvonex.OPC
                 // An empty left part, as in "(2).Value", indexes the instance itself.
                 if (nameLeft != string.Empty)
                 {
-                    // Get property info and value.
-                    PropertyInfo pi = instance.GetType().GetProperty(nameLeft);
+                    // Get property info and value; like the last segment, the name ignores case.
+                    PropertyInfo pi = instance.GetType().GetProperty(nameLeft, BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+                    if (pi == null) return;
                     newObject = pi.GetValue(instance, null);
                 }
                 else
@@ -314,9 +322,12 @@ namespace Solvonex.OPC
                 // Get Index object
                 if (!(newObject is IList)) return;
                 IList list = newObject as IList;
-                // The index text must parse as an integer. The element found becomes the new
-                // instance, and the rest of the path is resolved against it.
-                newObject = list[int.Parse(indexString)];
+                // The index text must parse as an integer within the list, or the path stays
+                // unresolved. The element found becomes the new instance, and the rest of the path
+                // is resolved against it.
+                int listIndex;
+                if (!int.TryParse(indexString, out listIndex) || listIndex < 0 || listIndex >= list.Count) return;
+                newObject = list[listIndex];
 
                 // Recalculate
                 SetPropertyInfo(newObject, newName);
@@ -343,8 +354,9 @@ namespace Solvonex.OPC
                 if (nameLeft == string.Empty) return;
                 if (nameRight == string.Empty) return;
 
-                // Get property info and value.
-                PropertyInfo pi = instance.GetType().GetProperty(nameLeft);
+                // Get property info and value; an unknown name leaves the path unresolved.
+                PropertyInfo pi = instance.GetType().GetProperty(nameLeft, BindingFlags.IgnoreCase | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+                if (pi == null) return;
                 object newObject = pi.GetValue(instance, null);
 
                 // Recalcualte.
@@ -520,7 +532,7 @@ namespace Solvonex.OPC
             if (eventInfo != null)
             {
                 Type delegateType = eventInfo.EventHandlerType;
-                eventInfo.AddEventHandler(comboBox, Delegate.CreateDelegate(delegateType, this, "ComboBox_TextChanged"));
+                HookEvent(eventInfo, comboBox, Delegate.CreateDelegate(delegateType, this, "ComboBox_TextChanged"));
             }
         }
 
@@ -531,7 +543,7 @@ namespace Solvonex.OPC
             if (eventInfo != null)
             {
                 Type delegateType = eventInfo.EventHandlerType;
-                eventInfo.AddEventHandler(comboBox, Delegate.CreateDelegate(delegateType, this, "ComboBox_SelectedIndexChanged"));
+                HookEvent(eventInfo, comboBox, Delegate.CreateDelegate(delegateType, this, "ComboBox_SelectedIndexChanged"));
             }
         }
 
@@ -542,7 +554,7 @@ namespace Solvonex.OPC
             if (eventInfo != null)
             {
                 Type delegateType = eventInfo.EventHandlerType;
-                eventInfo.AddEventHandler(textBox, Delegate.CreateDelegate(delegateType, this, "TextBox_TextChanged"));
+                HookEvent(eventInfo, textBox, Delegate.CreateDelegate(delegateType, this, "TextBox_TextChanged"));
             }
         }
 
@@ -553,7 +565,7 @@ namespace Solvonex.OPC
             if (eventInfo != null)
             {
                 Type delegateType = eventInfo.EventHandlerType;
-                eventInfo.AddEventHandler(checkBox, Delegate.CreateDelegate(delegateType, this, "CheckBox_CheckedChanged"));
+                HookEvent(eventInfo, checkBox, Delegate.CreateDelegate(delegateType, this, "CheckBox_CheckedChanged"));
             }
         }
 
@@ -566,7 +578,7 @@ namespace Solvonex.OPC
             if (eventInfo != null)
             {
                 Type delegateType = eventInfo.EventHandlerType;
-                eventInfo.AddEventHandler(valueDouble, Delegate.CreateDelegate(delegateType, this, "ValueDouble_ValueChanged"));
+                HookEvent(eventInfo, valueDouble, Delegate.CreateDelegate(delegateType, this, "ValueDouble_ValueChanged"));
             }
         }
 
@@ -577,7 +589,7 @@ namespace Solvonex.OPC
             if (eventInfo != null)
             {
                 Type delegateType = eventInfo.EventHandlerType;
-                eventInfo.AddEventHandler(valueBoolean, Delegate.CreateDelegate(delegateType, this, "ValueBoolean_ValueChanged"));
+                HookEvent(eventInfo, valueBoolean, Delegate.CreateDelegate(delegateType, this, "ValueBoolean_ValueChanged"));
             }
         }
 
@@ -588,7 +600,7 @@ namespace Solvonex.OPC
             if (eventInfo != null)
             {
                 Type delegateType = eventInfo.EventHandlerType;
-                eventInfo.AddEventHandler(valueInteger, Delegate.CreateDelegate(delegateType, this, "ValueInteger_ValueChanged"));
+                HookEvent(eventInfo, valueInteger, Delegate.CreateDelegate(delegateType, this, "ValueInteger_ValueChanged"));
             }
         }
 
@@ -599,7 +611,7 @@ namespace Solvonex.OPC
             if (eventInfo != null)
             {
                 Type delegateType = eventInfo.EventHandlerType;
-                eventInfo.AddEventHandler(valueLong, Delegate.CreateDelegate(delegateType, this, "ValueLong_ValueChanged"));
+                HookEvent(eventInfo, valueLong, Delegate.CreateDelegate(delegateType, this, "ValueLong_ValueChanged"));
             }
         }
 
@@ -610,7 +622,7 @@ namespace Solvonex.OPC
             if (eventInfo != null)
             {
                 Type delegateType = eventInfo.EventHandlerType;
-                eventInfo.AddEventHandler(valueString, Delegate.CreateDelegate(delegateType, this, "ValueString_ValueChanged"));
+                HookEvent(eventInfo, valueString, Delegate.CreateDelegate(delegateType, this, "ValueString_ValueChanged"));
             }
         }
 
@@ -621,12 +633,26 @@ namespace Solvonex.OPC
             if (eventInfo != null)
             {
                 Type delegateType = eventInfo.EventHandlerType;
-                eventInfo.AddEventHandler(valueDateTime, Delegate.CreateDelegate(delegateType, this, "ValueDateTime_ValueChanged"));
+                HookEvent(eventInfo, valueDateTime, Delegate.CreateDelegate(delegateType, this, "ValueDateTime_ValueChanged"));
             }
+        }
+
+        private void HookEvent(EventInfo eventInfo, object target, Delegate handler)
+        {
+            eventInfo.AddEventHandler(target, handler);
+            m_HookedEvent = eventInfo;
+            m_HookedObject = target;
+            m_HookedHandler = handler;
         }
 
         private void Disconnect()
         {
+            // The hooked change event is unhooked, so user edits no longer reach the item.
+            if (m_HookedEvent != null) m_HookedEvent.RemoveEventHandler(m_HookedObject, m_HookedHandler);
+            m_HookedEvent = null;
+            m_HookedObject = null;
+            m_HookedHandler = null;
+
             // Clearing the path makes NewData return early until Connect resolves it again; the
             // cached control is kept.
             m_PropertyInfo = null;

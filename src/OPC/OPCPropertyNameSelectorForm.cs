@@ -386,8 +386,8 @@ namespace Solvonex.OPC
 			{
 				return;
 			}
-			// Enter closes only on list-entry nodes.
-			if (TreeView.SelectedNode.ImageIndex!=2)
+			// Enter closes only on writable property nodes, as double-click does.
+			if (TreeView.SelectedNode.ImageIndex!=0)
 			{
 				return;
 			}
