@@ -2,9 +2,9 @@
  * Edits one OPCGroup at design time with boxes for Name, ComputerName, OPCServerName and
  * UpdateRate, two "..." buttons that open browse dialogs through OPCDLLInterop, and a nested item
  * collection editor fed from the group's Items. On Load the panel opens an editor session in the
- * static OPCDLLInterop.SessionHandle if none is open (-1). On Dispose it stops that session and
- * sets the handle back to -1. Both selector buttons pass that handle, so they depend on Load
- * having run first.
+ * static OPCDLLInterop.SessionHandle if none is open (-1). On Dispose, when no other loaded panel
+ * still uses it, it stops that session and sets the handle back to -1. Both selector buttons pass
+ * that handle, so they depend on Load having run first.
  */
 using System;
 using System.ComponentModel;
@@ -38,6 +38,8 @@ namespace Solvonex.Design
 		private Button ComputerNameSelectorButton;
 		private Button OPCServerNameSelectorButton;
         private System.ComponentModel.Container components = null;
+		/// <summary>True once Load has counted this panel among the shared session's users.</summary>
+		private bool m_SessionUser;
 
 		#endregion VARIABLES //-----------------------------------------------------------------------
 
@@ -59,6 +61,8 @@ namespace Solvonex.Design
 		{
 			if (OPCDLLInterop.SessionHandle == -1)
 				OPCDLLInterop.SessionHandle = OPCDLLInterop.EditorSessionStart(); 
+			m_SessionUser = true;
+			OPCDLLInterop.SessionUsers++;
 		}
 
         protected override void Dispose(bool disposing)
@@ -71,7 +75,12 @@ namespace Solvonex.Design
 
 			// This runs whether or not disposing is true, and setting the handle back to -1 lets
 			// the next Load open a fresh session.
-			if(OPCDLLInterop.SessionHandle != -1)
+			if (m_SessionUser)
+			{
+				m_SessionUser = false;
+				OPCDLLInterop.SessionUsers--;
+			}
+			if(OPCDLLInterop.SessionHandle != -1 && OPCDLLInterop.SessionUsers == 0)
 			{
 				OPCDLLInterop.EditorSessionStop(OPCDLLInterop.SessionHandle);
 				OPCDLLInterop.SessionHandle = -1;

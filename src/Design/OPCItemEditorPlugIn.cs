@@ -2,8 +2,9 @@
  * Edits one OPCItem with a Name box, a "..." button that browses item names, a DataType drop-down
  * list, and a nested link collection editor fed from the item's Links. Like the group editor, it
  * opens an OPCDLLInterop editor session on Load when the shared SessionHandle is -1, and on
- * Dispose it stops that session and sets the handle back to -1. The browse button takes its
- * computer and server from the item's owning group, not from any box on this panel.
+ * Dispose, when no other loaded panel still uses it, it stops that session and sets the handle
+ * back to -1. The browse button takes its computer and server from the item's owning group, not
+ * from any box on this panel.
  */
 using System;
 using System.ComponentModel;
@@ -31,6 +32,8 @@ namespace Solvonex.Design
         private Solvonex.Design.Plugin.EditorControls.FocusLabel focusLabel1;
         private Solvonex.Design.Plugin.EditorControls.ComboBox DataTypeComboBox;
         private System.ComponentModel.Container components = null;
+		/// <summary>True once Load has counted this panel among the shared session's users.</summary>
+		private bool m_SessionUser;
         private Button ItemNameSelectorButton;
 
 		#endregion VARIABLES //-----------------------------------------------------------------------
@@ -49,6 +52,8 @@ namespace Solvonex.Design
 		{
 			if (OPCDLLInterop.SessionHandle == -1)
 				OPCDLLInterop.SessionHandle = OPCDLLInterop.EditorSessionStart(); 
+			m_SessionUser = true;
+			OPCDLLInterop.SessionUsers++;
 		}
 
         protected override void Dispose(bool disposing)
@@ -59,7 +64,12 @@ namespace Solvonex.Design
                     components.Dispose();
             }
 
-			if(OPCDLLInterop.SessionHandle != -1)
+			if (m_SessionUser)
+			{
+				m_SessionUser = false;
+				OPCDLLInterop.SessionUsers--;
+			}
+			if(OPCDLLInterop.SessionHandle != -1 && OPCDLLInterop.SessionUsers == 0)
 			{
 				OPCDLLInterop.EditorSessionStop(OPCDLLInterop.SessionHandle);
 				OPCDLLInterop.SessionHandle = -1;

@@ -163,6 +163,7 @@ namespace Solvonex.Design
 					ControlNameTextBox.ForceUpdate();
 				}
 			}
+			form.Dispose();
 		}
 
 		private void PropertyNameSelectorButton_Click(object sender, EventArgs e)
@@ -181,6 +182,7 @@ namespace Solvonex.Design
 				PropertyNameEditBox.AsString = form.PropertyNameTextBox.Text;
 				PropertyNameEditBox.ForceUpdate();
 			}
+			form.Dispose();
 		}
 		#endregion GUI EVENTS //----------------------------------------------------------------------
 	}
