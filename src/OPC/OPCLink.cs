@@ -58,12 +58,9 @@ namespace Solvonex.OPC
         /// </summary>
         private bool m_OPCUpdateActive;
         /// <summary>
-        /// The change event that Connect hooked, its owner and the handler, so Disconnect can
-        /// unhook it.
+        /// Unhooks the change event that Connect hooked; called and cleared by Disconnect.
         /// </summary>
-        private EventInfo m_HookedEvent;
-        private object m_HookedObject;
-        private Delegate m_HookedHandler;
+        private MethodInvoker m_Unhook;
 
         #endregion
 
@@ -640,18 +637,14 @@ namespace Solvonex.OPC
         private void HookEvent(EventInfo eventInfo, object target, Delegate handler)
         {
             eventInfo.AddEventHandler(target, handler);
-            m_HookedEvent = eventInfo;
-            m_HookedObject = target;
-            m_HookedHandler = handler;
+            m_Unhook = delegate { eventInfo.RemoveEventHandler(target, handler); };
         }
 
         private void Disconnect()
         {
             // The hooked change event is unhooked, so user edits no longer reach the item.
-            if (m_HookedEvent != null) m_HookedEvent.RemoveEventHandler(m_HookedObject, m_HookedHandler);
-            m_HookedEvent = null;
-            m_HookedObject = null;
-            m_HookedHandler = null;
+            if (m_Unhook != null) m_Unhook();
+            m_Unhook = null;
 
             // Clearing the path makes NewData return early until Connect resolves it again; the
             // cached control is kept.
