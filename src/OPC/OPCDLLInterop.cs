@@ -26,13 +26,13 @@ namespace Solvonex.OPC
         /// </summary>
         private static void CheckForDLLError()
         {
-            string str;
-            GetLastCallErrorString(out str);
-            if (str != null)
+            string error;
+            GetLastCallErrorString(out error);
+            if (error != null)
             {
-                if (str != string.Empty)
+                if (error != string.Empty)
                 {
-                    throw new Exception(str);
+                    throw new Exception(error);
                 }
             }
         }
@@ -45,15 +45,15 @@ namespace Solvonex.OPC
             {
                 // The flag starts false and is passed by reference, so false comes back if the
                 // native call leaves it untouched.
-                bool flag = false;
-                GetIsEvaluation(ref flag);
+                bool isEvaluation = false;
+                GetIsEvaluation(ref isEvaluation);
                 CheckForDLLError();
-                return flag;
+                return isEvaluation;
             }
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupAdd")]
-        private static extern void GroupAdd_1(out int value, [MarshalAs(UnmanagedType.BStr)] string name, [MarshalAs(UnmanagedType.BStr)] string computerName, [MarshalAs(UnmanagedType.BStr)] string serverName, int updateRate, [MarshalAs(UnmanagedType.Interface)] IOPCGroupUpdate groupInterface);
+        private static extern void NativeGroupAdd(out int value, [MarshalAs(UnmanagedType.BStr)] string name, [MarshalAs(UnmanagedType.BStr)] string computerName, [MarshalAs(UnmanagedType.BStr)] string serverName, int updateRate, [MarshalAs(UnmanagedType.Interface)] IOPCGroupUpdate groupInterface);
         /// <summary>
         /// Registers a group with the native library and returns its handle. The interface is
         /// marshalled as a COM interface pointer, so native code can call methods on the managed
@@ -62,58 +62,58 @@ namespace Solvonex.OPC
         /// </summary>
         public static int GroupAdd(string name, string computerName, string serverName, int updateRate, IOPCGroupUpdate groupInterface)
         {
-            int num;
-            GroupAdd_1(out num, name, computerName, serverName, updateRate, groupInterface);
+            int handle;
+            NativeGroupAdd(out handle, name, computerName, serverName, updateRate, groupInterface);
             CheckForDLLError();
-            return num;
+            return handle;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupDelete")]
-        private static extern void GroupDelete_1(int groupHandle);
+        private static extern void NativeGroupDelete(int groupHandle);
         /// <summary>
         /// OPCGroup deactivates its connected items before calling this, and afterwards resets its
         /// own handle to 0.
         /// </summary>
         public static void GroupDelete(int groupHandle)
         {
-            GroupDelete_1(groupHandle);
+            NativeGroupDelete(groupHandle);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupResume")]
-        private static extern void GroupResume_1(int groupHandle);
+        private static extern void NativeGroupResume(int groupHandle);
         public static void GroupResume(int groupHandle)
         {
-            GroupResume_1(groupHandle);
+            NativeGroupResume(groupHandle);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupSuspend")]
-        private static extern void GroupSuspend_1(int groupHandle);
+        private static extern void NativeGroupSuspend(int groupHandle);
         public static void GroupSuspend(int groupHandle)
         {
-            GroupSuspend_1(groupHandle);
+            NativeGroupSuspend(groupHandle);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupGetSuspended")]
-        private static extern void GroupGetSuspended_1(int groupHandle, out bool value);
+        private static extern void NativeGroupGetSuspended(int groupHandle, out bool value);
         public static bool GroupGetSuspended(int groupHandle)
         {
-            bool flag;
-            GroupGetSuspended_1(groupHandle, out flag);
+            bool suspended;
+            NativeGroupGetSuspended(groupHandle, out suspended);
             CheckForDLLError();
-            return flag;
+            return suspended;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupGetHandleByName")]
-        private static extern void GroupGetHandleByName_1([MarshalAs(UnmanagedType.BStr)] string name, out int value);
+        private static extern void NativeGroupGetHandleByName([MarshalAs(UnmanagedType.BStr)] string name, out int value);
         public static int GroupGetHandleByName(string name)
         {
-            int num;
-            GroupGetHandleByName_1(name, out num);
+            int handle;
+            NativeGroupGetHandleByName(name, out handle);
             CheckForDLLError();
-            return num;
+            return handle;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode)]
@@ -126,81 +126,80 @@ namespace Solvonex.OPC
         {
             get
             {
-                int num;
-                GroupGetCount(out num);
+                int count;
+                GroupGetCount(out count);
                 CheckForDLLError();
-                return num;
+                return count;
             }
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupGetHandle")]
-        private static extern void GroupGetHandle_1(int index, out int value);
+        private static extern void NativeGroupGetHandle(int index, out int value);
         /// <summary>
-        /// The argument goes to the native entry's index parameter, and the value returned is the
-        /// handle found there.
+        /// Returns the handle of the group at the given index.
         /// </summary>
-        public static int GroupGetHandle(int groupHandle)
+        public static int GroupGetHandle(int index)
         {
-            int num;
-            GroupGetHandle_1(groupHandle, out num);
+            int handle;
+            NativeGroupGetHandle(index, out handle);
             CheckForDLLError();
-            return num;
+            return handle;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupGetName")]
-        private static extern void GroupGetName_1(int groupHandle, out string value);
+        private static extern void NativeGroupGetName(int groupHandle, out string value);
         public static string GroupGetName(int groupHandle)
         {
-            string str;
-            GroupGetName_1(groupHandle, out str);
+            string name;
+            NativeGroupGetName(groupHandle, out name);
             CheckForDLLError();
-            return str;
+            return name;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupGetComputerName")]
-        private static extern void GroupGetComputerName_1(int groupHandle, out string value);
+        private static extern void NativeGroupGetComputerName(int groupHandle, out string value);
         public static string GroupGetComputerName(int groupHandle)
         {
-            string str;
-            GroupGetComputerName_1(groupHandle, out str);
+            string computerName;
+            NativeGroupGetComputerName(groupHandle, out computerName);
             CheckForDLLError();
-            return str;
+            return computerName;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupGetOPCServerName")]
-        private static extern void GroupGetOPCServerName_1(int groupHandle, out string value);
+        private static extern void NativeGroupGetOPCServerName(int groupHandle, out string value);
         public static string GroupGetOPCServerName(int groupHandle)
         {
-            string str;
-            GroupGetOPCServerName_1(groupHandle, out str);
+            string opcServerName;
+            NativeGroupGetOPCServerName(groupHandle, out opcServerName);
             CheckForDLLError();
-            return str;
+            return opcServerName;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupGetUpdateRate")]
-        private static extern void GroupGetUpdateRate_1(int groupHandle, out int value);
+        private static extern void NativeGroupGetUpdateRate(int groupHandle, out int value);
         public static int GroupGetUpdateRate(int groupHandle)
         {
-            int num;
-            GroupGetUpdateRate_1(groupHandle, out num);
+            int updateRate;
+            NativeGroupGetUpdateRate(groupHandle, out updateRate);
             CheckForDLLError();
-            return num;
+            return updateRate;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="GroupSetUpdateRate")]
-        private static extern void GroupSetUpdateRate_1(int groupHandle, int value);
+        private static extern void NativeGroupSetUpdateRate(int groupHandle, int value);
         /// <summary>
         /// Only sends the rate to the native group. OPCGroup.UpdateRate calls this after storing
         /// the new value, and only while connected.
         /// </summary>
         public static void GroupSetUpdateRate(int groupHandle, int value)
         {
-            GroupSetUpdateRate_1(groupHandle, value);
+            NativeGroupSetUpdateRate(groupHandle, value);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalAdd")]
-        private static extern void SignalAdd_1(out int value, [MarshalAs(UnmanagedType.BStr)] string computerName, [MarshalAs(UnmanagedType.BStr)] string opcServerName, [MarshalAs(UnmanagedType.BStr)] string itemName, [MarshalAs(UnmanagedType.BStr)] string groupName, int updateRate, bool suspend, VarEnum dataType, [MarshalAs(UnmanagedType.Interface)] IOPCItemUpdate signalInterface);
+        private static extern void NativeSignalAdd(out int value, [MarshalAs(UnmanagedType.BStr)] string computerName, [MarshalAs(UnmanagedType.BStr)] string opcServerName, [MarshalAs(UnmanagedType.BStr)] string itemName, [MarshalAs(UnmanagedType.BStr)] string groupName, int updateRate, bool suspend, VarEnum dataType, [MarshalAs(UnmanagedType.Interface)] IOPCItemUpdate signalInterface);
         /// <summary>
         /// Adds a signal for one item and returns its handle. The item is described by computer,
         /// server, item and group name, plus an update rate and an initial suspend flag. The
@@ -209,106 +208,106 @@ namespace Solvonex.OPC
         /// </summary>
         public static int SignalAdd(string computerName, string opcServerName, string itemName, string groupName, int updateRate, bool suspend, VarEnum dataType, IOPCItemUpdate signalInterface)
         {
-            int num;
-            SignalAdd_1(out num, computerName, opcServerName, itemName, groupName, updateRate, suspend, dataType, signalInterface);
+            int handle;
+            NativeSignalAdd(out handle, computerName, opcServerName, itemName, groupName, updateRate, suspend, dataType, signalInterface);
             CheckForDLLError();
-            return num;
+            return handle;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalRemove")]
-        private static extern void SignalRemove_1(int signalHandle);
+        private static extern void NativeSignalRemove(int signalHandle);
         public static void SignalRemove(int signalHandle)
         {
-            SignalRemove_1(signalHandle);
+            NativeSignalRemove(signalHandle);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalSuspend")]
-        private static extern void SignalSuspend_1(int signalHandle);
+        private static extern void NativeSignalSuspend(int signalHandle);
         public static void SignalSuspend(int signalHandle)
         {
-            SignalSuspend_1(signalHandle);
+            NativeSignalSuspend(signalHandle);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalGetUpdateSuspended")]
-        private static extern void SignalGetUpdateSuspended_1(int signalHandle, out bool value);
+        private static extern void NativeSignalGetUpdateSuspended(int signalHandle, out bool value);
         public static bool SignalGetUpdateSuspended(int signalHandle)
         {
-            bool flag;
-            SignalGetUpdateSuspended_1(signalHandle, out flag);
+            bool suspended;
+            NativeSignalGetUpdateSuspended(signalHandle, out suspended);
             CheckForDLLError();
-            return flag;
+            return suspended;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalResume")]
-        private static extern void SignalResume_1(int signalHandle);
+        private static extern void NativeSignalResume(int signalHandle);
         public static void SignalResume(int signalHandle)
         {
-            SignalResume_1(signalHandle);
+            NativeSignalResume(signalHandle);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalGetActive")]
-        private static extern void SignalGetActive_1(int signalHandle, out bool value);
+        private static extern void NativeSignalGetActive(int signalHandle, out bool value);
         public static bool SignalGetActive(int signalHandle)
         {
-            bool flag;
-            SignalGetActive_1(signalHandle, out flag);
+            bool active;
+            NativeSignalGetActive(signalHandle, out active);
             CheckForDLLError();
-            return flag;
+            return active;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalGetGroupHandle")]
-        private static extern void SignalGetGroupHandle_1(int signalHandle, out int value);
+        private static extern void NativeSignalGetGroupHandle(int signalHandle, out int value);
         public static int SignalGetGroupHandle(int signalHandle)
         {
-            int num;
-            SignalGetGroupHandle_1(signalHandle, out num);
+            int groupHandle;
+            NativeSignalGetGroupHandle(signalHandle, out groupHandle);
             CheckForDLLError();
-            return num;
+            return groupHandle;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalSendData")]
-        private static extern void SignalSendData_1(int signalHandle, [MarshalAs(UnmanagedType.Struct)] ref object data);
+        private static extern void NativeSignalSendData(int signalHandle, [MarshalAs(UnmanagedType.Struct)] ref object data);
         /// <summary>
         /// The object goes out by reference to the wrapper's own parameter, not to the caller's
         /// variable. If the native side replaces it, the caller never sees the change.
         /// </summary>
         public static void SignalSendData(int signalHandle, object data)
         {
-            SignalSendData_1(signalHandle, ref data);
+            NativeSignalSendData(signalHandle, ref data);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalGetDataNow")]
-        private static extern void SignalGetDataNow_1(int signalHandle);
+        private static extern void NativeSignalGetDataNow(int signalHandle);
         /// <summary>
         /// Returns nothing. Values are only read through SignalGetData, SignalGetTimeStamp and
         /// SignalGetQuality.
         /// </summary>
         public static void SignalGetDataNow(int signalHandle)
         {
-            SignalGetDataNow_1(signalHandle);
+            NativeSignalGetDataNow(signalHandle);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalGetData")]
-        private static extern void SignalGetData_1(int signalHandle, [MarshalAs(UnmanagedType.Struct)] out object data);
+        private static extern void NativeSignalGetData(int signalHandle, [MarshalAs(UnmanagedType.Struct)] out object data);
         /// <summary>
         /// The value comes back as a boxed object whose runtime type depends on what the native
         /// side marshals, so callers must cast or convert it.
         /// </summary>
         public static object SignalGetData(int signalHandle)
         {
-            object obj2;
-            SignalGetData_1(signalHandle, out obj2);
+            object data;
+            NativeSignalGetData(signalHandle, out data);
             CheckForDLLError();
-            return obj2;
+            return data;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalGetTimeStamp")]
-        private static extern void SignalGetTimeStamp_1(int signalHandle, out double value);
+        private static extern void NativeSignalGetTimeStamp(int signalHandle, out double value);
         /// <summary>
         /// The native side returns an OLE Automation date: a double whose whole part counts days
         /// and whose fraction is the time of day, so adding 0.25 moves the result six hours later.
@@ -317,37 +316,37 @@ namespace Solvonex.OPC
         /// </summary>
         public static DateTime SignalGetTimeStamp(int signalHandle)
         {
-            double num;
-            SignalGetTimeStamp_1(signalHandle, out num);
-            DateTime time = DateTime.FromOADate(num);
+            double oaDate;
+            NativeSignalGetTimeStamp(signalHandle, out oaDate);
+            DateTime timeStamp = DateTime.FromOADate(oaDate);
             CheckForDLLError();
-            return time;
+            return timeStamp;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="SignalGetQuality")]
-        private static extern void SignalGetQuality_1(int signalHandle, out ushort value);
+        private static extern void NativeSignalGetQuality(int signalHandle, out ushort value);
         /// <summary>
         /// The quality is returned as the raw 16-bit value, without decoding.
         /// </summary>
         public static ushort SignalGetQuality(int signalHandle)
         {
-            ushort num;
-            SignalGetQuality_1(signalHandle, out num);
+            ushort quality;
+            NativeSignalGetQuality(signalHandle, out quality);
             CheckForDLLError();
-            return num;
+            return quality;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="EditorSessionStart")]
-        private static extern int EditorSessionStart_1();
+        private static extern int NativeEditorSessionStart();
         /// <summary>
         /// Returns the session handle that the other Editor methods take as their first argument.
         /// The session is released through EditorSessionStop.
         /// </summary>
         public static int EditorSessionStart()
         {
-            int num = EditorSessionStart_1();
+            int sessionHandle = NativeEditorSessionStart();
             CheckForDLLError();
-            return num;
+            return sessionHandle;
         }
 
         public static int SessionHandle = -1;
@@ -356,15 +355,15 @@ namespace Solvonex.OPC
         /// </summary>
         public static int SessionUsers;
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="EditorSessionStop")]
-        private static extern void EditorSessionStop_1(int sessionHandle);
+        private static extern void NativeEditorSessionStop(int sessionHandle);
         public static void EditorSessionStop(int sessionHandle)
         {
-            EditorSessionStop_1(sessionHandle);
+            NativeEditorSessionStop(sessionHandle);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="EditorGetComputerName")]
-        private static extern void EditorGetComputerName_1(int sessionHandle, IntPtr ParentHandle, ref string value);
+        private static extern void NativeEditorGetComputerName(int sessionHandle, IntPtr ParentHandle, ref string value);
         /// <summary>
         /// The starting name is passed by reference, and whatever the native call leaves in it is
         /// returned, so an untouched value comes back as given. parentHandle is passed through as a
@@ -373,39 +372,36 @@ namespace Solvonex.OPC
         /// </summary>
         public static string EditorGetComputerName(int sessionHandle, IntPtr parentHandle, string computerName)
         {
-            string str = computerName;
-            EditorGetComputerName_1(sessionHandle, parentHandle, ref str);
-            return str;
+            NativeEditorGetComputerName(sessionHandle, parentHandle, ref computerName);
+            return computerName;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="EditorGetOPCServerName")]
-        private static extern void EditorGetOPCServerName_1(int sessionHandle, IntPtr ParentHandle, [MarshalAs(UnmanagedType.BStr)] string computerName, ref string value);
+        private static extern void NativeEditorGetOPCServerName(int sessionHandle, IntPtr ParentHandle, [MarshalAs(UnmanagedType.BStr)] string computerName, ref string value);
         /// <summary>
         /// Same pattern for a server name on the given computer: the current name goes in by
         /// reference and the possibly changed name is returned, with no error check.
         /// </summary>
         public static string EditorGetOPCServerName(int sessionHandle, IntPtr parentHandle, string computerName, string opcServerName)
         {
-            string str = opcServerName;
-            EditorGetOPCServerName_1(sessionHandle, parentHandle, computerName, ref str);
-            return str;
+            NativeEditorGetOPCServerName(sessionHandle, parentHandle, computerName, ref opcServerName);
+            return opcServerName;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="EditorGetOPCItemName")]
         private static extern void EditorGetOPCItemName(int sessionHandle, IntPtr ParentHandle, [MarshalAs(UnmanagedType.BStr)] string computerName, [MarshalAs(UnmanagedType.BStr)] string opcServerName, ref string value);
         /// <summary>
         /// Same pattern for an item name on the given computer and server. Here the private import
-        /// has no _1 suffix, but the flow is the same.
+        /// keeps the native name, but the flow is the same.
         /// </summary>
         public static string EditorGetItemName(int sessionHandle, IntPtr parentHandle, string computerName, string opcServerName, string itemName)
         {
-            string str = itemName;
-            EditorGetOPCItemName(sessionHandle, parentHandle, computerName, opcServerName, ref str);
-            return str;
+            EditorGetOPCItemName(sessionHandle, parentHandle, computerName, opcServerName, ref itemName);
+            return itemName;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="EditorComputerBranchOpen")]
-        private static extern void EditorComputerBranchOpen_1(int sessionHandle, iNetData netData);
+        private static extern void NativeEditorComputerBranchOpen(int sessionHandle, iNetData netData);
         /// <summary>
         /// The computer branch of a session is worked through with the same session handle. Open it
         /// with an iNetData, read EditorComputerBranchGetItemCount, fetch entries by index with
@@ -413,36 +409,36 @@ namespace Solvonex.OPC
         /// </summary>
         public static void EditorComputerBranchOpen(int sessionHandle, iNetData data)
         {
-            EditorComputerBranchOpen_1(sessionHandle, data);
+            NativeEditorComputerBranchOpen(sessionHandle, data);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="EditorComputerBranchClose")]
-        private static extern void EditorComputerBranchClose_1(int sessionHandle);
+        private static extern void NativeEditorComputerBranchClose(int sessionHandle);
         public static void EditorComputerBranchClose(int sessionHandle)
         {
-            EditorComputerBranchClose_1(sessionHandle);
+            NativeEditorComputerBranchClose(sessionHandle);
             CheckForDLLError();
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="EditorComputerBranchGetItemCount")]
-        private static extern int EditorComputerBranchGetItemCount_1(int sessionHandle);
+        private static extern int NativeEditorComputerBranchGetItemCount(int sessionHandle);
         public static int EditorComputerBranchGetItemCount(int sessionHandle)
         {
-            int num = EditorComputerBranchGetItemCount_1(sessionHandle);
+            int count = NativeEditorComputerBranchGetItemCount(sessionHandle);
             CheckForDLLError();
-            return num;
+            return count;
         }
 
         [DllImport("iOPC2.Dll", CharSet=CharSet.Unicode, EntryPoint="EditorComputerBranchGetItemData")]
-        private static extern iNetData EditorComputerBranchGetItemData_1(int sessionHandle, int index);
+        private static extern iNetData NativeEditorComputerBranchGetItemData(int sessionHandle, int index);
         /// <summary>
         /// The index is passed through unchecked. EditorComputerBranchGetItemCount tells how many
         /// entries the open branch has.
         /// </summary>
         public static iNetData EditorComputerBranchGetItemData(int sessionHandle, int index)
         {
-            iNetData data = EditorComputerBranchGetItemData_1(sessionHandle, index);
+            iNetData data = NativeEditorComputerBranchGetItemData(sessionHandle, index);
             CheckForDLLError();
             return data;
         }
