@@ -68,7 +68,7 @@ namespace Solvonex.Classes
 			set
 			{
 				m_ComponentBase = value;
-				foreach (object value2 in m_List) Connect(value2, value);
+				foreach (object item in m_List) Connect(item, value);
 			}
 		}
 

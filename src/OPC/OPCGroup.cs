@@ -137,10 +137,10 @@ namespace Solvonex.OPC
             }
             if (base.ComponentBase != null)
             {
-                IOPCData componentBase = base.ComponentBase as IOPCData;
-                if (componentBase != null)
+                IOPCData opcData = base.ComponentBase as IOPCData;
+                if (opcData != null)
                 {
-                    componentBase.DoAfterGroupUpdate(args);
+                    opcData.DoAfterGroupUpdate(args);
                 }
             }
         }
@@ -154,10 +154,10 @@ namespace Solvonex.OPC
             }
             if (base.ComponentBase != null)
             {
-                IOPCData componentBase = base.ComponentBase as IOPCData;
-                if (componentBase != null)
+                IOPCData opcData = base.ComponentBase as IOPCData;
+                if (opcData != null)
                 {
-                    componentBase.DoBeforeGroupUpdate(args);
+                    opcData.DoBeforeGroupUpdate(args);
                 }
             }
         }

@@ -80,20 +80,20 @@ namespace Solvonex.OPC
             OPCGroup group = value as OPCGroup;
             if (group.Name == "Group")
             {
-                int num = 0;
-                foreach (OPCGroup group2 in this)
+                int highest = 0;
+                foreach (OPCGroup existing in this)
                 {
-                    if (group2.Name.ToUpper().StartsWith("Group".ToUpper()))
+                    if (existing.Name.ToUpper().StartsWith("Group".ToUpper()))
                     {
-                        string s = group2.Name.Substring("Group".Length);
-                        double num3 = 0.0;
-                        if (double.TryParse(s, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite, CultureInfo.InvariantCulture, out num3) && (((int)num3) > num))
+                        string rest = existing.Name.Substring("Group".Length);
+                        double number;
+                        if (double.TryParse(rest, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite, CultureInfo.InvariantCulture, out number) && ((int)number > highest))
                         {
-                            num = (int)num3;
+                            highest = (int)number;
                         }
                     }
                 }
-                group.Name = "Group " + Convert2.ToString(num + 1);
+                group.Name = "Group " + Convert2.ToString(highest + 1);
             }
         }
 

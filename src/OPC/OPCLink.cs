@@ -408,11 +408,9 @@ namespace Solvonex.OPC
             // Get property and type.
             if (m_PropertyInfo == null) SetPropertyInfo(Control, PropertyName);
 
-            PropertyInfo p = null;
-
             // Get Property and instance.
             object instance = null;
-            p = control.GetType().GetProperty(PropertyName);
+            PropertyInfo p = control.GetType().GetProperty(PropertyName);
             if (p != null) instance = p.GetValue(control, null);
 
             // Handle Controls with Nested Componennts
