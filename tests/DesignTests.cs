@@ -1,5 +1,5 @@
 /*
- * The design-time jobs under xvfb: the designer gives OPCData its form, the plug-in editor edits
+ * Design-time behaviour under xvfb: the designer gives OPCData its form, the plug-in editor edits
  * groups, items and links, the two picker dialogs, and designer code that rebuilds the groups,
  * items and links.
  */
@@ -79,7 +79,7 @@ namespace Solvonex.OPC.Tests
 				};
 				OPCGroup group = AddGroup(data, "");
 				group.UpdateRate = 250;
-				AddItem(group, "D1.Item").DataType = VarEnum.VT_I4;
+				AddItem(group, "Dropped.Item").DataType = VarEnum.VT_I4;
 				Assert.Equal(2, changes);
 			}
 		}
@@ -266,7 +266,7 @@ namespace Solvonex.OPC.Tests
 			OPCData data = CreateOPCData();
 			OPCGroup group = AddGroup(data, Server);
 			group.UpdateRate = 250;
-			OPCItem item = AddItem(group, "D5.Item");
+			OPCItem item = AddItem(group, "Code.Item");
 			item.DataType = VarEnum.VT_R8;
 			AddLink(item, "textBox1", "Font.Size");
 			AddGroup(data, "");
@@ -279,7 +279,7 @@ namespace Solvonex.OPC.Tests
 			Assert.Equal(Server, first.OPCServerName);
 			Assert.Equal(250, first.UpdateRate);
 			Assert.Equal("Local", first.ComputerName);
-			Assert.Equal("D5.Item", first.Items[0].Name);
+			Assert.Equal("Code.Item", first.Items[0].Name);
 			Assert.Equal(VarEnum.VT_R8, first.Items[0].DataType);
 			Assert.Equal("textBox1.Font.Size", first.Items[0].Links[0].ToString());
 			Assert.Equal(0, rebuilt.Groups[1].Items.Count);
@@ -301,7 +301,7 @@ namespace Solvonex.OPC.Tests
 		{
 			OPCData data = CreateOPCData();
 			OPCGroup group = AddGroup(data, Server);
-			AddItem(group, "D2.Grid");
+			AddItem(group, "Editor.Grid");
 			PropertyDescriptor items = TypeDescriptor.GetProperties(group)["Items"];
 			System.Drawing.Design.UITypeEditor editor = (System.Drawing.Design.UITypeEditor)items.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
 			Assert.IsType<PlugInEditor>(editor);
@@ -315,7 +315,7 @@ namespace Solvonex.OPC.Tests
 			});
 			editor.EditValue(new GridContext { Instance = group }, null, group.Items);
 
-			Assert.Equal("OPC Item Collection: D2.Grid", shown);
+			Assert.Equal("OPC Item Collection: Editor.Grid", shown);
 		}
 	}
 }

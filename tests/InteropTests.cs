@@ -18,14 +18,14 @@ namespace Solvonex.OPC.Tests
 		{
 			OPCGroup group = new OPCGroup();
 			int count = OPCDLLInterop.GroupCount;
-			int handle = OPCDLLInterop.GroupAdd("R9.Group", "Local", Server, 750, group);
-			int signal = OPCDLLInterop.SignalAdd("", "", "R9.Item", "R9.Group", 0, true, VarEnum.VT_R8, new OPCItem());
+			int handle = OPCDLLInterop.GroupAdd("Interop.Group", "Local", Server, 750, group);
+			int signal = OPCDLLInterop.SignalAdd("", "", "Interop.Item", "Interop.Group", 0, true, VarEnum.VT_R8, new OPCItem());
 			try
 			{
 				Assert.Equal(count + 1, OPCDLLInterop.GroupCount);
 				Assert.Equal(handle, OPCDLLInterop.GroupGetHandle(count));
-				Assert.Equal(handle, OPCDLLInterop.GroupGetHandleByName("R9.Group"));
-				Assert.Equal("R9.Group", OPCDLLInterop.GroupGetName(handle));
+				Assert.Equal(handle, OPCDLLInterop.GroupGetHandleByName("Interop.Group"));
+				Assert.Equal("Interop.Group", OPCDLLInterop.GroupGetName(handle));
 				Assert.Equal("Local", OPCDLLInterop.GroupGetComputerName(handle));
 				Assert.Equal(Server, OPCDLLInterop.GroupGetOPCServerName(handle));
 				Assert.Equal(750, OPCDLLInterop.GroupGetUpdateRate(handle));
@@ -54,10 +54,10 @@ namespace Solvonex.OPC.Tests
 		[Fact]
 		public void NativeErrorTextIsRaisedAndClearedByTheNextCall()
 		{
-			Exception e = Assert.Throws<Exception>(() => OPCDLLInterop.GroupAdd("R9.Bad", "", "No.Such.Server", 100, new OPCGroup()));
+			Exception e = Assert.Throws<Exception>(() => OPCDLLInterop.GroupAdd("Interop.Bad", "", "No.Such.Server", 100, new OPCGroup()));
 			Assert.Equal("Unknown OPC server: No.Such.Server", e.Message);
-			Assert.Equal("Unknown computer: elsewhere", Assert.Throws<Exception>(() => OPCDLLInterop.GroupAdd("R9.Bad", "elsewhere", Server, 100, new OPCGroup())).Message);
-			Assert.Contains("Unknown group", Assert.Throws<Exception>(() => OPCDLLInterop.SignalAdd("", "", "R9.Item", "No.Such.Group", 0, false, VarEnum.VT_EMPTY, new OPCItem())).Message);
+			Assert.Equal("Unknown computer: elsewhere", Assert.Throws<Exception>(() => OPCDLLInterop.GroupAdd("Interop.Bad", "elsewhere", Server, 100, new OPCGroup())).Message);
+			Assert.Contains("Unknown group", Assert.Throws<Exception>(() => OPCDLLInterop.SignalAdd("", "", "Interop.Item", "No.Such.Group", 0, false, VarEnum.VT_EMPTY, new OPCItem())).Message);
 
 			Assert.True(OPCDLLInterop.IsEvaluation);
 		}

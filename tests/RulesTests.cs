@@ -1,6 +1,7 @@
 /*
- * The rules that the jobs rest on: group numbering, default tracking that decides what designer
- * code holds, the collections' back-references and events, and property paths that don't resolve.
+ * The rules that run time and design time rest on: group numbering, default tracking that decides
+ * what designer code holds, the collections' back-references and events, and property paths that
+ * don't resolve.
  */
 using System.ComponentModel;
 using System.Runtime.InteropServices;

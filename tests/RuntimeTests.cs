@@ -1,5 +1,5 @@
 /*
- * The runtime jobs through the stand-in of iOPC2.Dll: loading a form, group and item control,
+ * Runtime behaviour through the stand-in of iOPC2.Dll: loading a form, group and item control,
  * receiving data, links, group naming, shutdown and the licence check.
  */
 using System;
@@ -52,7 +52,7 @@ namespace Solvonex.OPC.Tests
 			textBox.Name = "textBox1";
 			Form form;
 			OPCData data = CreateOnForm(textBox, out form);
-			OPCItem item = AddItem(AddGroup(data, Server), "R1.Text");
+			OPCItem item = AddItem(AddGroup(data, Server), "Load.Text");
 			AddLink(item, "textBox1", "Text");
 
 			form.Show();
@@ -77,7 +77,7 @@ namespace Solvonex.OPC.Tests
 		{
 			Form form;
 			OPCData data = CreateOnForm(new TextBox(), out form);
-			OPCItem item = AddItem(AddGroup(data, ""), "R1.NoServer");
+			OPCItem item = AddItem(AddGroup(data, ""), "Load.NoServer");
 
 			form.Show();
 			Assert.False(item.Group.Connected);
@@ -117,7 +117,7 @@ namespace Solvonex.OPC.Tests
 		{
 			OPCData data = CreateOPCData();
 			OPCGroup group = AddGroup(data, Server);
-			OPCItem item = AddItem(group, "R2.Deactivate");
+			OPCItem item = AddItem(group, "Deactivate.Item");
 			group.Activate();
 			item.Activate();
 			int groups = OPCDLLInterop.GroupCount;
@@ -142,8 +142,8 @@ namespace Solvonex.OPC.Tests
 		{
 			OPCData data = CreateOPCData();
 			OPCGroup group = AddGroup(data, Server);
-			group.Name = "R2.Suspend";
-			OPCItem item = AddItem(group, "R2.Suspend.Item");
+			group.Name = "Suspend.Group";
+			OPCItem item = AddItem(group, "Suspend.Item");
 			try
 			{
 				Assert.True(group.Suspended);
@@ -161,7 +161,7 @@ namespace Solvonex.OPC.Tests
 				Assert.Equal(2.0, item.Data);
 
 				group.UpdateRate = 250;
-				Assert.Equal(250, OPCDLLInterop.GroupGetUpdateRate(OPCDLLInterop.GroupGetHandleByName("R2.Suspend")));
+				Assert.Equal(250, OPCDLLInterop.GroupGetUpdateRate(OPCDLLInterop.GroupGetHandleByName("Suspend.Group")));
 			}
 			finally
 			{
@@ -177,7 +177,7 @@ namespace Solvonex.OPC.Tests
 			Assert.False(loose.Connected);
 
 			OPCData data = CreateOPCData();
-			OPCItem item = AddItem(AddGroup(data, ""), "R3.NoServer");
+			OPCItem item = AddItem(AddGroup(data, ""), "NoServer.Item");
 			Assert.Contains("OPCServerName is empty", Assert.Throws<Exception>(() => item.Activate()).Message);
 
 			item.Group.OPCServerName = Server;
@@ -197,8 +197,8 @@ namespace Solvonex.OPC.Tests
 		{
 			OPCData data = CreateOPCData();
 			OPCGroup group = AddGroup(data, Server);
-			OPCItem writer = AddItem(group, "R3.Shared");
-			OPCItem reader = AddItem(group, "R3.Shared");
+			OPCItem writer = AddItem(group, "Shared.Item");
+			OPCItem reader = AddItem(group, "Shared.Item");
 			group.Activate();
 			writer.Activate();
 			reader.Activate();
@@ -227,7 +227,7 @@ namespace Solvonex.OPC.Tests
 			OPCData data = CreateOPCData();
 			OPCGroup group = new OPCGroup();
 			group.OPCServerName = Server;
-			OPCItem item = AddItem(group, "R4.Item");
+			OPCItem item = AddItem(group, "Update.Item");
 			data.Groups.Add(group);
 			List<string> events = new List<string>();
 			group.BeforeUpdate += delegate { events.Add("group before"); };
@@ -242,7 +242,7 @@ namespace Solvonex.OPC.Tests
 
 			item.Data = 42.5;
 
-			Assert.Equal(new[] { "group before", "data before Group 1", "item 42.5", "data item R4.Item 192", "group after", "data after" }, events);
+			Assert.Equal(new[] { "group before", "data before Group 1", "item 42.5", "data item Update.Item 192", "group after", "data after" }, events);
 			Assert.Equal(42.5, item.Data);
 			Assert.Equal(192, item.Quality);
 			Assert.InRange(item.TimeStamp, before, DateTime.Now.AddSeconds(2));
@@ -258,7 +258,7 @@ namespace Solvonex.OPC.Tests
 			Form form;
 			data = CreateOnForm(control, out form);
 			OPCGroup group = AddGroup(data, Server);
-			string name = "R5." + control.Name + "." + propertyPath;
+			string name = "Link." + control.Name + "." + propertyPath;
 			group.Name = name;
 			OPCItem item = AddItem(group, name);
 			AddLink(item, control.Name.ToUpper(), propertyPath);
@@ -277,7 +277,7 @@ namespace Solvonex.OPC.Tests
 			panel.Controls.Add(inner);
 			Form form;
 			OPCData data = CreateOnForm(panel, out form);
-			OPCItem item = AddItem(AddGroup(data, Server), "R5.Nested");
+			OPCItem item = AddItem(AddGroup(data, Server), "Link.Nested");
 			OPCLink link = AddLink(item, "INNERBOX", "text");
 			AddLink(item, "innerBox", "PARENT.text");
 			AddLink(item, "innerBox", "parent.CONTROLS(0).AccessibleName");
